@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using System.Threading;
 using System.Linq;
 
@@ -223,7 +222,7 @@ namespace DragonChess
                         #region New
                         // The dragon bonuses add up. At y = height - 6 both the first two tests
                         // hold, giving +300. On the last row only the 6500 test holds.
-                        if (intBoard[x, y] == (int) BCType.WDRAGON)
+                        if (intBoard[x, y] == (int) Globals.pieces.WhiteDragon)
                         {
                             if (y <= aiBoard.height - 6 )
                                 eval += 100;
@@ -234,7 +233,7 @@ namespace DragonChess
                             if (y == aiBoard.height - 1 )
                                 eval += 6500;
                         }
-                        else if (intBoard[x, y] == (int)BCType.BDRAGON)
+                        else if (intBoard[x, y] == (int)Globals.pieces.BlackDragon)
                         {
                             // This mirrors the white dragon bonus, measured from row 0 instead of
                             // the last row.
@@ -248,7 +247,7 @@ namespace DragonChess
                                 eval -= 6500 ;
 
                         }
-                        else if (intBoard[x, y] == (int)BCType.BQUEEN)
+                        else if (intBoard[x, y] == (int)Globals.pieces.BlackQueen)
                         {
                             if (y< aiBoard.height-2)
                                 eval -= 100;
@@ -256,7 +255,7 @@ namespace DragonChess
                             if (x < aiBoard.width - 2 && x > 1) //subtract value if queen is in center
                                 eval -= 100;
                         }
-                        else if (intBoard[x, y] == (int)BCType.WQUEEN)
+                        else if (intBoard[x, y] == (int)Globals.pieces.WhiteQueen)
                         {
                             if (y > 1)
                                 eval += 100 ;

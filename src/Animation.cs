@@ -44,7 +44,7 @@ namespace DragonChess
         public Vector3 getMovingPiecePosition(GameTime gameTime)
         {
             if (startTime == -111)
-                startTime = gameTime.TotalRealTime.TotalMilliseconds;
+                startTime = gameTime.TotalGameTime.TotalMilliseconds;
             // After the animation ends, the last computed position is returned so the piece rests
             // where it finished.
             if (!stillAnimating(gameTime))
@@ -58,7 +58,7 @@ namespace DragonChess
 
             // Linear across the board with a sine arc for height, e.g. halfway (0.5) gives full
             // height, 150 (210 on the castle's run).
-            float timeFraction = (float)(gameTime.TotalRealTime.TotalMilliseconds - startTime) / duration;
+            float timeFraction = (float)(gameTime.TotalGameTime.TotalMilliseconds - startTime) / duration;
             px = numberOfStepsInXDirection * timeFraction + move.from.X;
             py = numberOfStepsInYDirection * timeFraction + move.from.Y;
             pz = knightPower * (float)Math.Sin(Math.PI * timeFraction);
@@ -72,7 +72,7 @@ namespace DragonChess
 
             // When the first run ends, swap in the castle's move and restart the clock instead of
             // finishing.
-            if (castling && !run2 && (gameTime.TotalRealTime.TotalMilliseconds - startTime > duration))
+            if (castling && !run2 && (gameTime.TotalGameTime.TotalMilliseconds - startTime > duration))
             {
                 run2 = true;
                 startTime = -111;
@@ -83,7 +83,7 @@ namespace DragonChess
                 return true;
             }
 
-            return (gameTime.TotalRealTime.TotalMilliseconds - startTime < duration);
+            return (gameTime.TotalGameTime.TotalMilliseconds - startTime < duration);
         }
     }
 }

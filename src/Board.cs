@@ -32,6 +32,10 @@ namespace DragonChess {
             BlackQueen,
             BlackRook
         }
+        /// <summary>
+        /// Player numbers as playerColour uses them: White is player 0 and Black is player 1.
+        /// </summary>
+        public enum playersEnm { White = 0, Black = 1 }
         public int height;
         public int width;
         private Tile[,] tiles;

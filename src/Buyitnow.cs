@@ -172,7 +172,7 @@ namespace DragonChess
 
             // This is the auto-repeat rate while an input stays held. At most one move or action
             // is taken per 250 ms of real time.
-            if (gameTime.TotalRealTime.TotalMilliseconds - lastButPressTime < 250)
+            if (gameTime.TotalGameTime.TotalMilliseconds - lastButPressTime < 250)
             {
                 return;
             }
@@ -193,7 +193,7 @@ namespace DragonChess
                 // The selection wraps from the last option to the first. With 2 options, index 1
                 // moves to 2, and 2 % 2 gives 0.
                 optionSelected[CurrentMenu] = optionSelected[CurrentMenu] % optionList.Length;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
             tempKeyState = Keyboard.GetState();
@@ -215,7 +215,7 @@ namespace DragonChess
                     optionSelected[CurrentMenu] = optionList.Length - 2;
                 }
 
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
             tempKeyState = Keyboard.GetState();
@@ -226,7 +226,7 @@ namespace DragonChess
             {
                 forward.Play();
                 waitForALift = true;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 // In trial mode, accepting the last option of menu 0 opens the marketplace for
                 // player one.
@@ -246,7 +246,7 @@ namespace DragonChess
                 GamePad.GetState(PlayerIndex.One).Buttons.B == ButtonState.Pressed)
             {
                 waitForBLift = true;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 back.Play();
 
                 // Back returns to the parent menu and resets the selection of the menu being left.

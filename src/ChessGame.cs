@@ -214,7 +214,7 @@ namespace DragonChess
 						// last press time is refreshed so input held during the pause is not taken
 						// as a move after resuming.
 						players[i].updateAnimation(gameTime, board);
-						players[i].lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+						players[i].lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 					}
 				}
 			}			
@@ -247,7 +247,7 @@ namespace DragonChess
 		//checks both players to see if the game needs to be paused...
 		private void checkForPause(GameTime gameTime)
         {
-            double time = gameTime.TotalRealTime.TotalMilliseconds - lastStartPress;
+            double time = gameTime.TotalGameTime.TotalMilliseconds - lastStartPress;
             // lastStartPress starts at 1, so Start is ignored during the first 501 ms of real
             // time.
             if (time >= 500)//only allow start button to work once every 500ms
@@ -259,7 +259,7 @@ namespace DragonChess
                     if (gamepadState.Buttons.Start == ButtonState.Pressed && (!gamePaused || i == Globals.playerWhoPaused))
                     {
                         Globals.playerWhoPaused = i;
-                        lastStartPress = gameTime.TotalRealTime.TotalMilliseconds;
+                        lastStartPress = gameTime.TotalGameTime.TotalMilliseconds;
                         gamePaused = !gamePaused;
                         
                         break;

@@ -87,7 +87,7 @@ namespace DragonChess
                     waitForALift = true;
                     // Recorded but never compared against a delay here, so holding Enter on the
                     // keyboard repeats the step every frame.
-                    lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                    lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                     index++;
                     if (index >= numPages)
                     {
@@ -99,7 +99,7 @@ namespace DragonChess
                 if ((Keyboard.GetState().IsKeyDown(Keys.Escape) || GamePad.GetState(playerIndex).Buttons.B == ButtonState.Pressed))
                 {
                     waitForBLift = true;
-                    lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                    lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                     index--;
                     // Clamps at the first page instead of wrapping.
                     if (index == -1)
@@ -110,7 +110,7 @@ namespace DragonChess
                     if ((Keyboard.GetState().IsKeyDown(Keys.Escape) || GamePad.GetState(playerIndex).Buttons.X == ButtonState.Pressed))
                     {
                         waitForBLift = true;
-                        lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                        lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                         quit = true;
                     }
 

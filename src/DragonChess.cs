@@ -40,6 +40,7 @@ namespace DragonChess
 
         private Viewport defaultViewport;
         private Viewport[] playerViewport = new Viewport[2];
+        private RasterizerState avatarClearState = new RasterizerState { ScissorTestEnable = true };
 
         private int tileSize = 100;
 
@@ -317,7 +318,7 @@ namespace DragonChess
                                 // The camera glides linearly from the previous tile to the new one
                                 // over 175 ms of real time. At 87.5 ms, percentTime is 0.5 and the
                                 // shift is halfway.
-                                double percentTime = (gameTime.TotalRealTime.TotalMilliseconds - time)/175.0;
+                                double percentTime = (gameTime.TotalGameTime.TotalMilliseconds - time)/175.0;
 
                                 // Once the time is up the flag is cleared, and the shift keeps the
                                 // already computed target values.
@@ -490,11 +491,9 @@ namespace DragonChess
         {
             // These device states are reset every frame because sprite batches and the avatar
             // renderer change them between draws.
-            GraphicsDevice.RenderState.DepthBufferEnable = true;
-            GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            GraphicsDevice.RenderState.AlphaTestEnable = false;
-            GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+            GraphicsDevice.BlendState = BlendState.Opaque;
+            GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
             GraphicsDevice.Viewport = defaultViewport;
 
             if (menuManager != null)
@@ -978,11 +977,14 @@ namespace DragonChess
             GraphicsDevice.Viewport = playerViewport[i];
 
             // Each avatar box is cleared to its own colour before the background, so it never
-            // shows the 3D scene underneath.
+            // shows the 3D scene underneath. The scissor test keeps the clear inside the box.
+            GraphicsDevice.ScissorRectangle = playerViewport[i].Bounds;
+            GraphicsDevice.RasterizerState = avatarClearState;
             if (i == 0)
                 GraphicsDevice.Clear(Color.White);
             else
                 GraphicsDevice.Clear(Color.Black);
+            GraphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
 
             DrawAvatarBackground(i);
 

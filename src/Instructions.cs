@@ -78,7 +78,7 @@ namespace DragonChess
             {
                 waitForALift = true;
                 up.Play();
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 ++index;
                 // Paging is clamped at both ends rather than wrapping.
                 if (index >= numPages)
@@ -89,7 +89,7 @@ namespace DragonChess
             {
                 waitForBLift = true;
                 down.Play();
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 --index;
                 if (index == -1)
                     index = 0;
@@ -101,7 +101,7 @@ namespace DragonChess
             {
                 waitForBLift = true;
                 up.Play();
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 quit = true;
             }
         }

@@ -193,9 +193,9 @@ namespace DragonChess
             optionSelected = new int[optionMenus.Count];
 
             pressStartOn = true;
-            // Uses TotalRealTime, which keeps counting while the game is paused or running slowly.
+            // Uses TotalGameTime, which keeps counting while the game is paused or running slowly.
             // Every delay check in this class compares against this same clock.
-            lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+            lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
         }
         #endregion constructor
 
@@ -320,7 +320,7 @@ namespace DragonChess
             if (splashScreenOn)
             {
                 ///time
-                TimeSpan gTime = gameTime.TotalRealTime;
+                TimeSpan gTime = gameTime.TotalGameTime;
 
                 ///show the splash screen until after a certain amount of time
                 if (gTime.TotalMilliseconds > 6500)
@@ -365,7 +365,7 @@ namespace DragonChess
                 if (pressStartOn == true)
                 {
                     ///if we haven't passed the wait-to-start delay, do nothing
-                    TimeSpan gTime = gameTime.TotalRealTime;
+                    TimeSpan gTime = gameTime.TotalGameTime;
                     // Example: if the menu goes back to press start with lastButPressTime at 10000
                     // ms, no pad is polled until 10250 ms. This keeps the B press that caused the
                     // return from counting as a new start.
@@ -547,7 +547,7 @@ namespace DragonChess
 
 
             ///if we haven't passed the timer delay, don't read any inputs
-            TimeSpan gTime = gameTime.TotalRealTime;
+            TimeSpan gTime = gameTime.TotalGameTime;
             // Example: a press at 5000 ms blocks the next one until 5250 ms. Letting go of every
             // input sets lastButPressTime to 0, so the next press is read at once.
             if (gTime.TotalMilliseconds - lastButPressTime < 250)
@@ -570,7 +570,7 @@ namespace DragonChess
                 optionSelected[CurrentMenu] = optionSelected[CurrentMenu] % cOm.Length;
 
                 ///set the timer delay to the current time amount
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
 
@@ -595,7 +595,7 @@ namespace DragonChess
 
 
                 ///set the timer delay to the current time amount
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
             ///keyboard
@@ -608,7 +608,7 @@ namespace DragonChess
                 waitForALift = true;
                 // The time stamp is set before the choice is handled, so a choice on the new menu
                 // must wait at least 250 ms.
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 ///if the player is on the buy now option of a trial
                 if (Guide.IsTrialMode == true && CurrentMenu == 0 && optionSelected[CurrentMenu] == cOm.Length - 1)
@@ -798,7 +798,7 @@ namespace DragonChess
                 waitForBLift = true;
                 // B also starts the 250 ms delay. If the press leads back to press start, that
                 // delay check uses this stamp.
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 ///play the back sound
                 back.Play();
@@ -909,7 +909,7 @@ namespace DragonChess
 
 
             ///if we haven't passed the timer delay, don't read any inputs
-            TimeSpan gTime = gameTime.TotalRealTime;
+            TimeSpan gTime = gameTime.TotalGameTime;
             // The same 250 ms delay between navigation steps as in the full handler.
             if (gTime.TotalMilliseconds - lastButPressTime < 250)
             {
@@ -951,7 +951,7 @@ namespace DragonChess
                 optionSelected[CurrentMenu] = optionSelected[CurrentMenu] % cOm.Length;
 
                 ///set the timer delay to the current time amount
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
 
@@ -999,7 +999,7 @@ namespace DragonChess
 
 
                 ///set the timer delay to the current time amount
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
             ///keyboard
@@ -1011,7 +1011,7 @@ namespace DragonChess
                 //waitng to continue on so they don't accidentally go through the menus
                 waitForALift = true;
                 // The time stamp is set first, the same as in the full handler.
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 ///if the player is on the buy now option of a trial
                 if (Guide.IsTrialMode == true && CurrentMenu == 0 && optionSelected[CurrentMenu] == cOm.Length - 1)
@@ -1189,7 +1189,7 @@ namespace DragonChess
             {
                 ///the user is pressing the B key, let go of it before proceeding
                 waitForBLift = true;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 ///play the back sound
                 back.Play();

@@ -76,7 +76,7 @@ namespace DragonChess
 
             // While any input stays held, the selection repeats at most once every 250 ms of real
             // time.
-            if ((gameTime.TotalRealTime.TotalMilliseconds - lastButPressTime) < 250)
+            if ((gameTime.TotalGameTime.TotalMilliseconds - lastButPressTime) < 250)
                 return;
 
             // The stick has to pass 0.8 to move the selection. anyButtonPressed already counts it
@@ -91,7 +91,7 @@ namespace DragonChess
                 // trial entries.
                 if (selected < 0)
                     selected = trialoptions.Length - 1;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
             if (Keyboard.GetState().IsKeyDown(Keys.Down)
@@ -102,13 +102,13 @@ namespace DragonChess
                 // Wraps from the last entry back to the first, for example 2 + 1 = 3, and 3 % 3 =
                 // 0.
                 selected %= trialoptions.Length;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
             if (Keyboard.GetState().IsKeyDown(Keys.Enter)
                 || GamePad.GetState(player).Buttons.A == ButtonState.Pressed)
             {
                 waitForALift = true;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 if (selected == 0)
                 {
@@ -142,7 +142,7 @@ namespace DragonChess
                 || GamePad.GetState(player).Buttons.B == ButtonState.Pressed)
             {
                 waitForBLift = true;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 unpause = true;
             }
@@ -175,7 +175,7 @@ namespace DragonChess
             }
             waitForBLift = false;
 
-            if ((gameTime.TotalRealTime.TotalMilliseconds - lastButPressTime) < 250)
+            if ((gameTime.TotalGameTime.TotalMilliseconds - lastButPressTime) < 250)
                 return;
 
             if (Keyboard.GetState().IsKeyDown(Keys.Up)
@@ -185,7 +185,7 @@ namespace DragonChess
                 selected--;
                 if (selected < 0)
                     selected = options.Length - 1;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
 
             if (Keyboard.GetState().IsKeyDown(Keys.Down)
@@ -194,13 +194,13 @@ namespace DragonChess
             {
                 selected++;
                 selected %= options.Length;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
             }
             if (Keyboard.GetState().IsKeyDown(Keys.Enter)
                 || GamePad.GetState(player).Buttons.A == ButtonState.Pressed)
             {
                 waitForALift = true;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 if (selected == 0)
                 {
@@ -216,7 +216,7 @@ namespace DragonChess
                 || GamePad.GetState(player).Buttons.B == ButtonState.Pressed)
             {
                 waitForBLift = true;
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
 
                 unpause = true;
             }

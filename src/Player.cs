@@ -54,14 +54,14 @@ namespace DragonChess {
         /// seconds reach 60 they reset to 0 and minutes go up by 1.
         /// </summary>
         protected void updateTime(GameTime gameTime) {
-            TimeSpan elapsed = gameTime.ElapsedRealTime;
+            TimeSpan elapsed = gameTime.ElapsedGameTime;
             // A frame longer than half a second is dropped completely, so a pause does not count
             // against the player's clock.
             if (elapsed.TotalSeconds < 0.5) // so we don't get game paused skipping, we should ignore if they paused
             {
                 // Setting seconds back to 0 throws away any fraction past 60. For example, 59.9
                 // plus 0.2 becomes 0, not 0.1.
-                secRemain += gameTime.ElapsedRealTime.TotalSeconds;
+                secRemain += gameTime.ElapsedGameTime.TotalSeconds;
                 if (secRemain >= 60) {
                     secRemain = 0;
                     minRemain++;

@@ -103,7 +103,7 @@ namespace DragonChess
 
                             // Recorded so the camera shift can be timed from the moment the cursor
                             // moved.
-                            selectedTime = gameTime.TotalRealTime.TotalMilliseconds;
+                            selectedTime = gameTime.TotalGameTime.TotalMilliseconds;
                             animateCameraShift = true;
                         }
                     }
@@ -140,7 +140,7 @@ namespace DragonChess
             // While no piece is held, hovering an own piece previews its destinations without
             // selecting it.
             if (!Globals.holdPose)
-                checkPieceSelected(board, gameTime.TotalRealTime.TotalMilliseconds, false);
+                checkPieceSelected(board, gameTime.TotalGameTime.TotalMilliseconds, false);
 
             // A acts on release; the release is seen on the first frame after A goes up.
             if (buttonCurrentState.A == ButtonState.Pressed)
@@ -149,7 +149,7 @@ namespace DragonChess
             {
                 //Not guaranteed, but small lag will work just as well
                 butAprevDown = false;
-                checkPieceSelected(board, gameTime.TotalRealTime.TotalMilliseconds, true);
+                checkPieceSelected(board, gameTime.TotalGameTime.TotalMilliseconds, true);
             }
 
             if (gps.Buttons.B == ButtonState.Pressed)
@@ -189,14 +189,14 @@ namespace DragonChess
             if (!anyButtonPressed(gps))
                 lastButPressTime = 0;
 
-            if ((gameTime.TotalRealTime.TotalMilliseconds - lastButPressTime) < waitTime)
+            if ((gameTime.TotalGameTime.TotalMilliseconds - lastButPressTime) < waitTime)
             {
                 return;
             }
 
             if (gps.DPad.Down == ButtonState.Pressed || gps.ThumbSticks.Left.Y < -sensitivity)
             {
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 // The same stick direction maps to a different board axis per camera angle (0 to
                 // 3), so "down" on screen stays down as the camera turns.
                 if (cameraAngle == 0)
@@ -212,7 +212,7 @@ namespace DragonChess
 
             if (gps.DPad.Up == ButtonState.Pressed || gps.ThumbSticks.Left.Y > sensitivity)
             {
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 if (cameraAngle == 0)
                     selectedTile.X -= 1;
                 else if (cameraAngle == 1)
@@ -226,7 +226,7 @@ namespace DragonChess
 
             if (gps.DPad.Left == ButtonState.Pressed || gps.ThumbSticks.Left.X < -sensitivity)
             {
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 if (cameraAngle == 0)
                     selectedTile.Y -= 1;
                 else if (cameraAngle == 1)
@@ -240,7 +240,7 @@ namespace DragonChess
 
             if (gps.DPad.Right == ButtonState.Pressed || gps.ThumbSticks.Left.X > sensitivity)
             {
-                lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 if (cameraAngle == 0)
                     selectedTile.Y += 1;
                 else if (cameraAngle == 1)

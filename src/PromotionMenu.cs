@@ -90,7 +90,7 @@ namespace DragonChess
 
             // A 250 ms repeat delay for moves; anyButtonPressed resets the timer on release, so a
             // fresh press acts at once.
-            if (gameTime.TotalRealTime.TotalMilliseconds - lastButPressTime < 250)
+            if (gameTime.TotalGameTime.TotalMilliseconds - lastButPressTime < 250)
             {
                 return;
             }
@@ -106,13 +106,13 @@ namespace DragonChess
                         // Wraps to the last entry; going down wraps by modulo.
                         selected = options.Length - 1;
                     }
-                    lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                    lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 }
                 if ((Keyboard.GetState().IsKeyDown(Keys.Down) || GamePad.GetState(pindex).DPad.Down == ButtonState.Pressed || GamePad.GetState(pindex).ThumbSticks.Left.Y < -.8f))
                 {
                     selected += 1;
                     selected %= options.Length;
-                    lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                    lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                 }
                 // Nothing stops the choice from being made again while chosen is true, so the
                 // caller must drop the menu once chosen is set.
@@ -120,7 +120,7 @@ namespace DragonChess
                 {
                     sf.Play();
                     waitForALift = true;
-                    lastButPressTime = gameTime.TotalRealTime.TotalMilliseconds;
+                    lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
                     // Overwrites whatever sits on the promotion tile with the selected code; the
                     // board indexes X first, then Y.
                     chess.getBoard().getTiles()[(int)Globals.promotionLocation.X, (int)Globals.promotionLocation.Y].piece = optionVal[selected];
