@@ -27,7 +27,10 @@ namespace DragonChess
 
         double lastButPressTime;
 
-        private bool waitForALift;
+        /// <summary>
+        /// Starts true so the A press that opened this screen is not read as the next page.
+        /// </summary>
+        private bool waitForALift = true;
 
         private bool waitForBLift;
 
