@@ -207,7 +207,7 @@ namespace DragonChess
                     selectedTile.X -= 1;
                 else if (cameraAngle == 3)
                     selectedTile.Y += 1;
-                checkInBounds(board, direction.down);
+                checkInBounds(board, direction.down, cameraAngle);
             }
 
             if (gps.DPad.Up == ButtonState.Pressed || gps.ThumbSticks.Left.Y > sensitivity)
@@ -221,7 +221,7 @@ namespace DragonChess
                     selectedTile.X += 1;
                 else if (cameraAngle == 3)
                     selectedTile.Y -= 1;
-                checkInBounds(board, direction.up);
+                checkInBounds(board, direction.up, cameraAngle);
             }
 
             if (gps.DPad.Left == ButtonState.Pressed || gps.ThumbSticks.Left.X < -sensitivity)
@@ -235,7 +235,7 @@ namespace DragonChess
                     selectedTile.Y += 1;
                 else if (cameraAngle == 3)
                     selectedTile.X += 1;
-                checkInBounds(board, direction.left);
+                checkInBounds(board, direction.left, cameraAngle);
             }
 
             if (gps.DPad.Right == ButtonState.Pressed || gps.ThumbSticks.Left.X > sensitivity)
@@ -249,16 +249,23 @@ namespace DragonChess
                     selectedTile.Y -= 1;
                 else if (cameraAngle == 3)
                     selectedTile.X -= 1;
-                checkInBounds(board, direction.right);
+                checkInBounds(board, direction.right, cameraAngle);
             }
         }
 
         /// <summary>
         /// Wraps the cursor to the opposite edge, then, if it lands on a tile that is null (no tile
-        /// there), snaps it to a fixed row or column chosen by the move direction.
+        /// there), snaps it to a fixed row or column chosen by the move direction. The snaps are
+        /// those of White's camera quarter (3), so dir is first turned into that quarter.
         /// </summary>
-        private void checkInBounds(Board board, direction dir)
+        private void checkInBounds(Board board, direction dir, int cameraAngle)
         {
+            direction[][] turned = {
+                new[] { direction.up, direction.down, direction.right, direction.left },
+                new[] { direction.right, direction.left, direction.down, direction.up },
+                new[] { direction.down, direction.up, direction.left, direction.right } };
+            if (cameraAngle < 3)
+                dir = turned[cameraAngle][(int)dir];
             if (selectedTile.X >= board.getWidth())
                 selectedTile.X = 0;
             else if (selectedTile.X < 0)
