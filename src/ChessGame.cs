@@ -94,10 +94,6 @@ namespace DragonChess
             playerMessage[0] = "";
             playerMessage[1] = "";
             loadSpecialTiles(content);
-            // Resets both flags to true after the vsComputer branch set the computer's flag to
-            // false, so the "THINKING" message in Update is never set.
-            Globals.playerIsHuman[0] = true;
-            Globals.playerIsHuman[1] = true;
             players[0].playerOponent = players[1];
             players[1].playerOponent = players[0];
 			
