@@ -21,21 +21,6 @@ namespace DragonChess.Tests
 
         private int Quarter => (int)typeof(ChessGame).GetMethod("getCameraState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f.Chess, null);
 
-        private int[,] AfterComputerMove(out LinkedList<Move> legal)
-        {
-            f.Until(() => f.Chess.playerTurn == 1);
-            int[,] before = f.Board.getPiecePositionsAsArray();
-            legal = f.Board.getAllMovesForPlayer(1, true, true);
-            f.Until(() => f.Chess.playerTurn == 0 && !f.Chess.getPlayer(1).animating);
-            return before;
-        }
-
-        private bool Played(int[,] before, Move move)
-        {
-            int[,] expected = f.Board.movePieceOnBoard(move, (int[,])before.Clone());
-            return expected.Cast<int>().SequenceEqual(f.Board.getPiecePositionsAsArray().Cast<int>());
-        }
-
         [Fact]
         public void DragonBoardHumanMovesAndTheComputerAnswersLegally()
         {
@@ -54,10 +39,10 @@ namespace DragonChess.Tests
             Assert.Equal("Dragon Squire", f.Chess.getPlayer(1).name);
 
             f.PlayMove(4, 8, 4, 6);
-            int[,] before = AfterComputerMove(out LinkedList<Move> legal);
+            int[,] before = f.AfterComputerMove(1, out LinkedList<Move> legal);
 
             Assert.Equal((int)Globals.pieces.WhitePawn, tiles[4, 6].piece);
-            Assert.Contains(legal, move => Played(before, move));
+            Assert.Contains(legal, move => f.Played(before, move));
         }
 
         [Fact]
@@ -212,7 +197,7 @@ namespace DragonChess.Tests
 
             f.Until(() => computer.ai == null);
 
-            Assert.True(Played(before, chosen));
+            Assert.True(f.Played(before, chosen));
         }
     }
 }

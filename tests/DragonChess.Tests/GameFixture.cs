@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -160,6 +162,23 @@ namespace DragonChess.Tests
             try { action(); }
             finally { System.Console.SetOut(original); }
             return output.ToString();
+        }
+
+        /// <summary>Waits for the computer's turn and its move; returns the position it moved from and its legal moves.</summary>
+        internal int[,] AfterComputerMove(int computer, out LinkedList<Move> legal)
+        {
+            Until(() => Chess.playerTurn == computer);
+            int[,] before = Board.getPiecePositionsAsArray();
+            legal = Board.getAllMovesForPlayer(computer, true, true);
+            Until(() => Chess.playerTurn != computer && !Chess.getPlayer(computer).animating);
+            return before;
+        }
+
+        /// <summary>Whether the board now stands as the move leaves the position before it.</summary>
+        internal bool Played(int[,] before, Move move)
+        {
+            int[,] expected = Board.movePieceOnBoard(move, (int[,])before.Clone());
+            return expected.Cast<int>().SequenceEqual(Board.getPiecePositionsAsArray().Cast<int>());
         }
 
         /// <summary>Removes every piece from the board of the running game.</summary>
