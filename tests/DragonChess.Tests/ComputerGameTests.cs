@@ -151,6 +151,21 @@ namespace DragonChess.Tests
         }
 
         [Fact]
+        public void CastlingMovesTheKingTwoSquaresAndTheRookBesideIt()
+        {
+            foreach (int x in new[] { 8, 9, 10 })
+                f.Board.getTiles()[x, 9].piece = -1;
+
+            f.PlayMove(7, 9, 9, 9);
+            f.Until(() => f.Chess.playerTurn == 1);
+
+            Tile[,] tiles = f.Board.getTiles();
+            Assert.Equal((int)Globals.pieces.WhiteKing, tiles[9, 9].piece);
+            Assert.Equal((int)Globals.pieces.WhiteRook, tiles[8, 9].piece);
+            Assert.Equal(-1, tiles[11, 9].piece);
+        }
+
+        [Fact]
         public void StartPausesOnlyThePausingPlayerResumesBuyNowIsRefusedAndQuitGoesToPressStart()
         {
             f.Press(Keys.Space);

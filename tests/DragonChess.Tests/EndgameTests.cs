@@ -48,6 +48,7 @@ namespace DragonChess.Tests
             f.PlayMove(4, 9, 4, 0);
             f.Until(() => GameFixture.Get<GameOver>(f.Game, "gameOver") != null);
 
+            Assert.Equal("CHECK", f.Chess.playerMessage[1]);
             Assert.Equal("White Wins", GameFixture.Get<string[]>(GameFixture.Get<GameOver>(f.Game, "gameOver"), "options")[1]);
             f.Press(Keys.A);
             Assert.Null(f.Chess);

@@ -20,6 +20,7 @@ namespace DragonChess.Tests
             f.Until(() => f.Menu != null && !GameFixture.Get<bool>(f.Menu, "splashScreenOn"));
             Assert.Equal(1280, f.Game.GraphicsDevice.Viewport.Width);
             Assert.Equal(720, f.Game.GraphicsDevice.Viewport.Height);
+            Assert.True(GameFixture.Get<bool>(f.Menu, "playing")); // the menu song
             f.ToMainMenu();
             f.Press(Keys.B);
             Assert.True(f.PressStartOn);
