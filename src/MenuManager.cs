@@ -193,7 +193,7 @@ namespace DragonChess
             optionSelected = new int[optionMenus.Count];
 
             pressStartOn = true;
-            // Uses TotalGameTime, which keeps counting while the game is paused or running slowly.
+            // Uses TotalGameTime, which keeps counting while the game is paused.
             // Every delay check in this class compares against this same clock.
             lastButPressTime = gameTime.TotalGameTime.TotalMilliseconds;
         }
