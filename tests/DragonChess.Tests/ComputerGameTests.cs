@@ -143,7 +143,7 @@ namespace DragonChess.Tests
             f.Frames(20);
 
             Assert.True(human.animating);
-            Assert.True(human.animation.getMovingPiecePosition(new GameTime(f.Game.TargetElapsedTime, f.Game.TargetElapsedTime)).Z > 0);
+            Assert.True(GameFixture.Get<float>(human.animation, "pz") > 0); // drawn in the air, a third of the way
             Assert.Equal("Black Pawn", GameFixture.Get<ModelPieceManager>(f.Game, "pieceManager").getName(Globals.pieceTaken));
             Assert.Equal((int)Globals.pieces.BlackPawn, f.Board.whitePrison[0]);
             f.Until(() => f.Chess.playerTurn == 1);
