@@ -133,13 +133,13 @@ namespace DragonChess.Tests
             Assert.Equal(PlayerIndex.One, Globals.P1Index);
         }
 
-        /// <summary>Moves the current menu's cursor down to the entry and chooses it.</summary>
-        internal void Choose(int entry)
+        /// <summary>Moves the current menu's cursor down to the entry and chooses it, holding A for the frames.</summary>
+        internal void Choose(int entry, int frames = 1)
         {
             for (int i = 0; i < 8 && Selected != entry; i++)
                 Press(Keys.Down);
             Assert.Equal(entry, Selected);
-            Press(Keys.A);
+            Press(Keys.A, frames);
         }
 
         /// <summary>Starts a game against the computer from the main menu.</summary>

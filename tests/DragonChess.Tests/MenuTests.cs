@@ -100,9 +100,7 @@ namespace DragonChess.Tests
         public void HowToPlayPagesWithAAndBAndXGoesBack()
         {
             f.ToMainMenu();
-            for (int i = 0; i < 8 && f.Selected != 2; i++)
-                f.Press(Keys.Down);
-            f.Press(Keys.A, 4); // held for several frames, as a person does
+            f.Choose(2, 4); // A held for several frames, as a person does
             Instructions instructions = GameFixture.Get<Instructions>(f.Game, "instructions");
             Assert.NotNull(instructions);
             Assert.Equal(0, GameFixture.Get<int>(instructions, "index"));
