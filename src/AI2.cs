@@ -220,13 +220,13 @@ namespace DragonChess
                     {
                         eval += valOfPieces[intBoard[x, y]];
                         #region New
-                        // The dragon bonuses add up. At y = height - 6 both the first two tests
-                        // hold, giving +300. On the last row only the 6500 test holds.
+                        // The dragon bonuses add up. From y = height - 4 both the first two tests
+                        // hold, giving +300. On the last row they and the 6500 test hold.
                         if (intBoard[x, y] == (int) Globals.pieces.WhiteDragon)
                         {
-                            if (y <= aiBoard.height - 6 )
+                            if (y >= aiBoard.height - 6 )
                                 eval += 100;
-                            if (y <= aiBoard.height - 4 )
+                            if (y >= aiBoard.height - 4 )
                                 eval += 200;
                             if (y == aiBoard.height - 2 )
                                 eval += 300;

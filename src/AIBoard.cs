@@ -250,15 +250,11 @@ namespace DragonChess {
 		}
 
 		/// <summary>
-		/// Reverses handleKnightCaptured by restoring the count. The live knight is then found by
-		/// its current square, which is move.to.
+		/// Reverses handleKnightCaptured through handleKnightRestored. The live knight is then
+		/// found by its current square, which is move.to.
 		/// </summary>
 		void updateKnightPositionsRollBack(Move move) {
-			if(move.pieceTaken == (int) AIBoard.piecesEnm.WhiteKnight) {
-				numWhiteKnights++;
-			} else if(move.pieceTaken == (int) AIBoard.piecesEnm.BlackKnight) {
-				numBlackKnights++;
-			}
+			handleKnightRestored(move);
 
 			if(move.pieceMoved == (int) AIBoard.piecesEnm.WhiteKnight) {
 				if(move.to.X == whiteKnight[0].X && move.to.Y == whiteKnight[0].Y) {
@@ -293,6 +289,30 @@ namespace DragonChess {
 				numBlackKnights--;
 
 				if(move.to.X == blackKnight[0].X && move.to.Y == blackKnight[0].Y) {
+					Vector2 swap = blackKnight[0];
+					blackKnight[0] = blackKnight[1];
+					blackKnight[1] = swap;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reverses handleKnightCaptured: restores the count and swaps the restored knight, which
+		/// sits in slot 1, back into slot 0, so that it is counted again.
+		/// </summary>
+		void handleKnightRestored(Move move) {
+			if(move.pieceTaken == (int) AIBoard.piecesEnm.WhiteKnight) {
+				numWhiteKnights++;
+
+				if(move.to.X == whiteKnight[1].X && move.to.Y == whiteKnight[1].Y) {
+					Vector2 swap = whiteKnight[0];
+					whiteKnight[0] = whiteKnight[1];
+					whiteKnight[1] = swap;
+				}
+			} else if(move.pieceTaken == (int) AIBoard.piecesEnm.BlackKnight) {
+				numBlackKnights++;
+
+				if(move.to.X == blackKnight[1].X && move.to.Y == blackKnight[1].Y) {
 					Vector2 swap = blackKnight[0];
 					blackKnight[0] = blackKnight[1];
 					blackKnight[1] = swap;
@@ -476,10 +496,11 @@ namespace DragonChess {
 						if(piecePos[x, y] == (int) AIBoard.piecesEnm.WhiteKing || piecePos[x, y] == (int) AIBoard.piecesEnm.BlackKing) {
 							// A king move changes the square being attacked, so the move is played
 							// for real. lastMove keeps the cache unchanged, and undoMove restores
-							// it.
+							// it. The cache predates this move and the opponent's last one, so the
+							// attacks on the new king square are generated afresh.
 							performMove(new Move(new Vector2(x, y), destination), true);
 
-							if(isCheckForPlayer(player)) {
+							if(FRESHisCheckForPlayer(player, player == (int) Board.playersEnm.White ? whiteKing : blackKing)) {
 								nonCheckDestinations.AddLast(destination);
 							}
 
@@ -526,13 +547,9 @@ namespace DragonChess {
 
 			performSoftMove(m);
 
-			// While the capture stands, the knight count is lowered so that one fewer knight slot
-			// is probed. It is restored before the line scans.
-			if(m.pieceTaken == (int) AIBoard.piecesEnm.WhiteKnight) {
-				numWhiteKnights--;
-			} else if(m.pieceTaken == (int) AIBoard.piecesEnm.BlackKnight) {
-				numBlackKnights--;
-			}
+			// While the capture stands, the captured knight is moved past the lowered knight count
+			// so that its slot is not probed. Both are restored before the line scans.
+			handleKnightCaptured(m);
 
 			//Check for knight check
 			if(player == (int) Board.playersEnm.White) {
@@ -557,11 +574,7 @@ namespace DragonChess {
 				}
 			}
 
-			if(m.pieceTaken == (int) AIBoard.piecesEnm.WhiteKnight) {
-				numWhiteKnights++;
-			} else if(m.pieceTaken == (int) AIBoard.piecesEnm.BlackKnight) {
-				numBlackKnights++;
-			}
+			handleKnightRestored(m);
 
 			//Check in each board direction
 			if(!isCheck) isCheck = nextPieceInDirectionCanHitKing(kingLocation, player, 0, 1); //South
@@ -648,7 +661,8 @@ namespace DragonChess {
 					if(piecePos[x, y] == (int) AIBoard.piecesEnm.BlackBishop) {
 						return true;
 					}
-					if(piecePos[x, y] == (int) AIBoard.piecesEnm.BlackPawn && distanceFromKing == 1) {
+					// A black pawn takes toward larger y, so it must stand on the row above.
+					if(piecePos[x, y] == (int) AIBoard.piecesEnm.BlackPawn && distanceFromKing == 1 && dy == -1) {
 						return true;
 					}
 				}
@@ -671,7 +685,7 @@ namespace DragonChess {
 					if(piecePos[x, y] == (int) AIBoard.piecesEnm.WhiteBishop) {
 						return true;
 					}
-					if(piecePos[x, y] == (int) AIBoard.piecesEnm.WhitePawn && distanceFromKing == 1) {
+					if(piecePos[x, y] == (int) AIBoard.piecesEnm.WhitePawn && distanceFromKing == 1 && dy == 1) {
 						return true;
 					}
 				}

@@ -178,7 +178,9 @@ namespace DragonChess.Tests
                 ai.performMove(move, false);
             Assert.Equal(new Vector2(7, 8), ai.whiteKing);
             Assert.Equal(0, GameFixture.Get<int>(ai, "numWhiteKnights"));
-            foreach (Move move in line)
+            ai.undoMove();
+            Assert.Equal(new Vector2(9, 7), GameFixture.Get<Vector2[]>(ai, "whiteKnight")[0]); // the restored knight is counted
+            for (int i = 1; i < line.Length; i++)
                 ai.undoMove();
 
             Assert.Equal(position.Cast<int>(), ai.piecePos.Cast<int>());
@@ -190,33 +192,49 @@ namespace DragonChess.Tests
         [Fact]
         public void AIBoardCheckFilterAgreesWithBoards()
         {
-            Board board = Setup(8, 8, (3, 7, P.WhiteKing), (3, 5, P.WhiteRook), (6, 6, P.WhiteKnight), (1, 5, P.WhiteBishop),
-                                      (0, 0, P.BlackRook), (5, 4, P.BlackKnight), (7, 0, P.BlackKing), (1, 3, P.BlackQueen));
-            AIBoard ai = new AIBoard(board, 1);
+            // Black plays the move on an AIBoard, which then filters White's moves itself.
+            void Agree(Board board, Move black)
+            {
+                AIBoard ai = new AIBoard(board, 1);
+                ai.performMove(black, false);
+                Assert.Equal(Moves(board.getAllMovesForPlayer(0, ai.piecePos, true, false)), Moves(ai.getAllPlayerMoves(0)));
+            }
 
-            ai.performMove(new Move(new Vector2(0, 0), new Vector2(3, 0)), false); // pins the white rook
-
-            Assert.Equal(Moves(board.getAllMovesForPlayer(0, ai.piecePos, true, false)), Moves(ai.getAllPlayerMoves(0)));
-            Assert.True(ai.getAllPlayerMoves(0).All(m => m.from != new Vector2(3, 5) || m.to.X == 3));
+            // pins the white rook
+            Agree(Setup(8, 8, (3, 7, P.WhiteKing), (3, 5, P.WhiteRook), (6, 6, P.WhiteKnight), (1, 5, P.WhiteBishop),
+                              (0, 0, P.BlackRook), (5, 4, P.BlackKnight), (7, 0, P.BlackKing), (1, 3, P.BlackQueen)),
+                  new Move(new Vector2(0, 0), new Vector2(3, 0)));
+            // checks down the file, which the king may not step along
+            Agree(Setup(8, 8, (3, 6, P.WhiteKing), (0, 0, P.BlackRook), (7, 0, P.BlackKing)), new Move(new Vector2(0, 0), new Vector2(3, 0)));
+            // the second knight checks, so taking the first knight does not answer it
+            Agree(Setup(8, 8, (3, 7, P.WhiteKing), (1, 1, P.WhiteBishop), (0, 2, P.BlackKnight), (5, 3, P.BlackKnight), (7, 0, P.BlackKing)),
+                  new Move(new Vector2(5, 3), new Vector2(4, 5)));
+            // a black pawn beside the king but past it gives no check
+            Agree(Setup(8, 8, (3, 5, P.WhiteKing), (0, 7, P.WhiteRook), (2, 6, P.BlackPawn), (7, 0, P.BlackKing)), new Move(new Vector2(7, 0), new Vector2(7, 1)));
         }
 
         [Fact]
-        public void EvaluationFavoursTheSideAheadAndPenalisesADragonLeftAtHome()
+        public void EvaluationFavoursTheSideAheadAndWeighsEachDragonByItsDistanceFromHome()
         {
-            Board board = Setup(16, 10, (7, 9, P.WhiteKing), (7, 0, P.BlackKing), (5, 5, P.WhiteQueen), (3, 7, P.WhiteDragon), (3, 2, P.BlackDragon));
+            Board board = Setup(16, 10, (7, 9, P.WhiteKing), (7, 0, P.BlackKing), (5, 5, P.WhiteQueen));
             int Score(int colour) => new AI2(new AIBoard(board, colour), 3, 1, colour).evaluateBoard(board.getPiecePositionsAsArray());
             int white = Score(0), black = Score(1);
             Assert.True(white > 0);
             Assert.Equal(-white, black);
 
+            for (int rows = 0; rows < 10; rows++) // two dragons as far from their home rows cancel out
+            {
+                board.getTiles()[3, 9 - rows].piece = (int)P.WhiteDragon;
+                board.getTiles()[12, rows].piece = (int)P.BlackDragon;
+                Assert.Equal(white, Score(0));
+                board.getTiles()[3, 9 - rows].piece = board.getTiles()[12, rows].piece = -1;
+            }
+
+            board.getTiles()[3, 7].piece = (int)P.WhiteDragon;
+            int near = Score(0);
             board.getTiles()[3, 7].piece = -1;
             board.getTiles()[3, 9].piece = (int)P.WhiteDragon;
-            Assert.Equal(white - 6500, Score(0)); // from a row worth nothing back to the home row
-            board.getTiles()[3, 9].piece = -1;
-            board.getTiles()[3, 7].piece = (int)P.WhiteDragon;
-            board.getTiles()[3, 2].piece = -1;
-            board.getTiles()[3, 0].piece = (int)P.BlackDragon;
-            Assert.Equal(black - 6500, Score(1)); // both rows are within 5 and 3 of row 0; only the home row adds
+            Assert.Equal(near - 6500, Score(0)); // two rows from home, then on the home row
         }
 
         [Fact]
