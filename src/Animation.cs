@@ -43,12 +43,13 @@ namespace DragonChess
 
         public Vector3 getMovingPiecePosition(GameTime gameTime)
         {
-            if (startTime == -111)
-                startTime = gameTime.TotalGameTime.TotalMilliseconds;
             // After the animation ends, the last computed position is returned so the piece rests
-            // where it finished.
+            // where it finished. The clock is started after this test, which restarts it for the
+            // castle's run.
             if (!stillAnimating(gameTime))
                 return new Vector3(px, py, pz);
+            if (startTime == -111)
+                startTime = gameTime.TotalGameTime.TotalMilliseconds;
 
             float numberOfStepsInXDirection = move.to.X - move.from.X;
             float numberOfStepsInYDirection = move.to.Y - move.from.Y;

@@ -661,17 +661,17 @@ namespace DragonChess {
 
         private void getCastlingMoves(LinkedList<Vector2> moves, int x, int y, int[,] board) {
             if (board[x, y] == (int)pieces.WhiteKing && !whiteKingMoved) {
-                // This is built from the live board, not from the array passed in. Castling is
-                // refused when an enemy move reaches the king's square or a square it passes
-                // through.
-                LinkedList<Move> blackMoves = getAllMovesForPlayer(1, false, false);
+                // The enemy moves are built from the array passed in, while the moved flags are the
+                // live board's. Castling is refused when an enemy move reaches the king's square or
+                // a square it passes through.
+                LinkedList<Move> blackMoves = getAllMovesForPlayer(1, board, false, false);
 
                 getKingCastlingMovesToRight(moves, x, y, whiteRook2Moved, blackMoves, board);
                 getKingCastlingMovesToLeft(moves, x, y, whiteRook1Moved, blackMoves, board);
 
             }
             else if (board[x, y] == (int)pieces.BlackKing && !blackKingMoved) {
-                LinkedList<Move> whiteMoves = getAllMovesForPlayer(0, false, false);
+                LinkedList<Move> whiteMoves = getAllMovesForPlayer(0, board, false, false);
 
                 getKingCastlingMovesToRight(moves, x, y, blackRook2Moved, whiteMoves, board);
                 getKingCastlingMovesToLeft(moves, x, y, blackRook1Moved, whiteMoves, board);
@@ -679,7 +679,9 @@ namespace DragonChess {
         }
 
         private void getKingCastlingMovesToLeft(LinkedList<Vector2> moves, int x, int y, bool rook1Moved, LinkedList<Move> opMoves, int[,] board) {
-            if (!rook1Moved) {
+            // The rook of the king's colour is 4 piece codes above the king, and it must still
+            // stand on its square: it may have been taken there without moving.
+            if (!rook1Moved && board[x + 4, y] == board[x, y] + 4) {
                 bool still_possible = true;
                 for (int i = 1; i <= 3; i++) { // for the empty spots
                     // This needs x+3 to be inside the board. From column 3 on the 8-wide board,
@@ -707,7 +709,7 @@ namespace DragonChess {
         }
 
         private void getKingCastlingMovesToRight(LinkedList<Vector2> moves, int x, int y, bool rook2Moved, LinkedList<Move> opMoves, int[,] board) {
-            if (!rook2Moved) {
+            if (!rook2Moved && board[x - 3, y] == board[x, y] + 4) {
                 bool still_possible = true;
                 for (int i = 1; i <= 2; i++) { // for the empty spots
                     // Only 2 squares are checked toward the lower columns. This side's rook flag

@@ -102,6 +102,17 @@ namespace DragonChess.Tests
             large.movePiece(new Move(new Vector2(7, 1), new Vector2(7, 0)));
             Assert.DoesNotContain(new Vector2(5, 0), large.getDestinations(7, 0));
             Assert.DoesNotContain(new Vector2(9, 0), large.getDestinations(7, 0));
+
+            small.getTiles()[0, 1].piece = (int)P.BlackRook; // takes the other rook where it stands, then leaves
+            small.movePiece(new Move(new Vector2(0, 1), new Vector2(0, 7)));
+            small.movePiece(new Move(new Vector2(0, 7), new Vector2(0, 1)));
+            Assert.DoesNotContain(new Vector2(1, 7), small.getDestinations(3, 7));
+
+            // The rook's run starts from its own square on the frame that the king's run ends.
+            Animation castle = new Animation { castling = true, duration = 1000, castle = 6,
+                move = new Move(new Vector2(3, 7), new Vector2(5, 7)), move2 = new Move(new Vector2(7, 7), new Vector2(4, 7)) };
+            castle.getMovingPiecePosition(new GameTime(System.TimeSpan.FromSeconds(10), System.TimeSpan.Zero));
+            Assert.Equal(new Vector3(7, 7, 0), castle.getMovingPiecePosition(new GameTime(System.TimeSpan.FromSeconds(11.001), System.TimeSpan.Zero)));
         }
 
         [Fact]
