@@ -32,8 +32,8 @@ namespace DragonChess
             else if (winner == -1)
                 options[1] = "Stalemate";
 
-            // If A is already held on entry, input is ignored until it is released so the press
-            // that ended the game does not also dismiss this screen.
+            // If a confirm input is already held on entry, input is ignored until it is released
+            // so the press that ended the game does not also dismiss this screen.
             startedWithPress = anyButtonPressed();
         }
 
@@ -91,7 +91,12 @@ namespace DragonChess
 
         private bool anyButtonPressed()
         {
-            return (GamePad.GetState((PlayerIndex)0).Buttons.A == ButtonState.Pressed);
+            for (int i = 0; i < 2; ++i)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) ||
+            GamePad.GetState((PlayerIndex)i).Buttons.A == ButtonState.Pressed ||
+            GamePad.GetState((PlayerIndex)i).Buttons.Start == ButtonState.Pressed)
+                    return true;
+            return false;
         }
     }
 }

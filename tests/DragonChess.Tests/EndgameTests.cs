@@ -46,7 +46,11 @@ namespace DragonChess.Tests
             f.Put(4, 9, Globals.pieces.WhiteRook);
 
             f.PlayMove(4, 9, 4, 0);
+            f.Hold(Keys.A, Keys.LeftShift); // the second controller's A is held as the game ends
             f.Until(() => GameFixture.Get<GameOver>(f.Game, "gameOver") != null);
+            f.Frames(2);
+            f.Hold();
+            f.Frames(2);
 
             Assert.Equal("CHECK", f.Chess.playerMessage[1]);
             Assert.Equal("White Wins", GameFixture.Get<string[]>(GameFixture.Get<GameOver>(f.Game, "gameOver"), "options")[1]);
