@@ -69,7 +69,7 @@ namespace DragonChess
                 lastButPressTime = 0;
 
             // Each press moves one page; further input waits until the held button is released.
-            if (waitForALift && GamePad.GetState(playerIndex).Buttons.A == ButtonState.Pressed)
+            if (waitForALift && (Keyboard.GetState().IsKeyDown(Keys.Enter) || GamePad.GetState(playerIndex).Buttons.A == ButtonState.Pressed))
                 return;
             waitForALift = false;
 

@@ -66,6 +66,16 @@ namespace DragonChess.Tests
                 Press(key);
         }
 
+        /// <summary>Holds a key of the keyboard itself, which the game reads beside the controllers, for the given frames.</summary>
+        public void PressKeyboard(Keys key, int frames)
+        {
+            List<Keys> down = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            down.Add(key);
+            Frames(frames);
+            down.Remove(key);
+            Frames(2);
+        }
+
         public void Hold(params Keys[] keys)
         {
             held = keys;

@@ -109,6 +109,9 @@ namespace DragonChess.Tests
             Assert.Equal(7, GameFixture.Get<int>(instructions, "index"));
             f.Press(Keys.B);
             Assert.Equal(6, GameFixture.Get<int>(instructions, "index"));
+            f.Press(Keys.B);
+            f.PressKeyboard(Keys.Enter, 4); // a held Enter turns one page, as A does
+            Assert.Equal(6, GameFixture.Get<int>(instructions, "index"));
 
             f.Press(Keys.X);
 
