@@ -373,6 +373,12 @@ namespace DragonChess
                     {
                         return;
                     }
+                    // A B held longer than that is not a new start either, until it is let go.
+                    if (waitForBLift && GamePad.GetState(Globals.P1Index).Buttons.B == ButtonState.Pressed)
+                    {
+                        return;
+                    }
+                    waitForBLift = false;
 
                     ///scanning for which controller is pressed until one is
                     controllingPlayer = PlayerIndex.One;
@@ -514,7 +520,7 @@ namespace DragonChess
             if (waitForALift == true)
             {
                 ///poll all possible A inputs
-                if (GamePad.GetState(Globals.P1Index).Buttons.A == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) || GamePad.GetState(Globals.P1Index).Buttons.A == ButtonState.Pressed)
                 {
                     ///don't let anything be read until it is lifted
                     return;
@@ -532,7 +538,7 @@ namespace DragonChess
             if (waitForBLift == true)
             {
                 ///poll all possible B inputs
-                if (GamePad.GetState(Globals.P1Index).Buttons.B == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Escape) || GamePad.GetState(Globals.P1Index).Buttons.B == ButtonState.Pressed)
                 {
                     ///don't let anything be read until it is lifted
                     return;
@@ -876,7 +882,7 @@ namespace DragonChess
             if (waitForALift == true)
             {
                 ///poll all possible A inputs
-                if (GamePad.GetState(Globals.P1Index).Buttons.A == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) || GamePad.GetState(Globals.P1Index).Buttons.A == ButtonState.Pressed)
                 {
                     ///don't let anything be read until it is lifted
                     return;
@@ -894,7 +900,7 @@ namespace DragonChess
             if (waitForBLift == true)
             {
                 ///poll all possible B inputs
-                if (GamePad.GetState(Globals.P1Index).Buttons.B == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Escape) || GamePad.GetState(Globals.P1Index).Buttons.B == ButtonState.Pressed)
                 {
                     ///don't let anything be read until it is lifted
                     return;
@@ -1486,10 +1492,10 @@ namespace DragonChess
             spriteBatch.Draw(background, new Rectangle(0, 0, 1280, 720), Color.White);
 
             //draw fading "press start" message
-            spriteBatch.DrawString(font, "PRESS ANY BUTTON TO START", new Vector2(247, 592), Color.Black);
+            spriteBatch.DrawString(startFont, "PRESS ANY BUTTON TO START", new Vector2(247, 592), Color.Black);
             // Only the blue channel changes, so the text moves between white and yellow, drawn
             // over a black shadow offset by 2 pixels.
-            spriteBatch.DrawString(font, "PRESS ANY BUTTON TO START", new Vector2(245, 590), c);
+            spriteBatch.DrawString(startFont, "PRESS ANY BUTTON TO START", new Vector2(245, 590), c);
 
             //stop drawing
             spriteBatch.End();
@@ -1515,6 +1521,7 @@ namespace DragonChess
                 {
                     //new player is the second player
                     Globals.P2Index = i;
+                    prevStartPress[(int)i] = false;
 
                     //passes the p2index value
                     Globals.haveP2Index = true;
