@@ -52,9 +52,9 @@ namespace DragonChess
         // play music on this option
         bool playing = false;
 
-        // splash screen
-        bool splashScreenOn = true;
-        bool pressStartOn = true;
+        // splash screen; nothing here runs a splash timer or reads press start, so both are off
+        bool splashScreenOn = false;
+        bool pressStartOn = false;
 
         // menus
         string[] mainOptions = { "Buy Full Game", "Exit Game" };
@@ -116,6 +116,11 @@ namespace DragonChess
 
         public void Update(GameTime gameTime)
         {
+            if (!playing)
+            {
+                MediaPlayer.Play(introMusic);
+                playing = true;
+            }
             handleGameInput(gameTime);
         }
 
@@ -146,7 +151,7 @@ namespace DragonChess
             {
                 GamePadState gamePadState2 = GamePad.GetState(PlayerIndex.One);
                 GamePadButtons pad = gamePadState2.Buttons;
-                if (pad.A == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) || pad.A == ButtonState.Pressed)
                 {
                     return;
                 }
@@ -158,7 +163,7 @@ namespace DragonChess
             {
                 GamePadState gamePadState2 = GamePad.GetState(PlayerIndex.One);
                 GamePadButtons pad = gamePadState2.Buttons;
-                if (pad.B == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Escape) || pad.B == ButtonState.Pressed)
                 {
                     return;
                 }
