@@ -535,9 +535,9 @@ namespace DragonChess
                 // reset afterwards so the overlays and menus cover the full screen.
                 DrawAvatar(0);
                 DrawAvatar(1);
+                GraphicsDevice.Viewport = defaultViewport;
                 if (chess.overlays != null)
                     chess.overlays.Draw(gameTime, spriteBatch);
-                GraphicsDevice.Viewport = defaultViewport;
                 if (chess.gamePaused)
                 {
                     DrawPauseMenu(gameTime, spriteBatch);

@@ -227,11 +227,13 @@ namespace DragonChess
         private void startThreads()
         {
             Thread[] t = new Thread[numCPUs];
+            aiThread = t;
             for (int i = 0; i < numCPUs; i++)
             {
-                // The threads are not kept in aiThread, so completion is detected through the
-                // workers' move counters rather than by joining threads.
+                // Completion is detected through the workers' move counters rather than by
+                // joining threads. Background threads do not keep the game alive on exit.
                 t[i] = new Thread(ai[i].getMove);
+                t[i].IsBackground = true;
                 t[i].Start();
             }
         }
