@@ -63,7 +63,7 @@ namespace DragonChess
             if (waitForALift == true)
             {
                 GamePadState currentState = GamePad.GetState(playerIndex);
-                if (currentState.Buttons.A == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) || currentState.Buttons.A == ButtonState.Pressed)
                 {
                     return;
                 }

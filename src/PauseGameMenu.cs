@@ -49,15 +49,14 @@ namespace DragonChess
             if (!anyButtonPressed())        
                 lastButPressTime = 0;
 
-            // After A or Enter confirms a choice, input is ignored until the gamepad A button is
-            // released, so one held press fires only once.
+            // After A or Enter confirms a choice, input is ignored until both are released, so
+            // one held press fires only once.
             if (waitForALift)
             {
                 GamePadState gs = GamePad.GetState(player);
                 GamePadButtons butts = gs.Buttons;
 
-                // Only gamepad A is polled here; a held Enter key does not keep the menu waiting.
-                if (butts.A == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) || butts.A == ButtonState.Pressed)
                     return;
             }
             waitForALift = false;
@@ -69,7 +68,7 @@ namespace DragonChess
                 GamePadState gs = GamePad.GetState(player);
                 GamePadButtons butts = gs.Buttons;
 
-                if (butts.B == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Escape) || butts.B == ButtonState.Pressed)
                     return;
             }
             waitForBLift = false;
@@ -160,7 +159,7 @@ namespace DragonChess
                 GamePadState gs = GamePad.GetState(player);
                 GamePadButtons butts = gs.Buttons;
 
-                if (butts.A == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) || butts.A == ButtonState.Pressed)
                     return;
             }
             waitForALift = false;
@@ -170,7 +169,7 @@ namespace DragonChess
                 GamePadState gs = GamePad.GetState(player);
                 GamePadButtons butts = gs.Buttons;
 
-                if (butts.B == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Escape) || butts.B == ButtonState.Pressed)
                     return;
             }
             waitForBLift = false;

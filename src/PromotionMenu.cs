@@ -70,7 +70,7 @@ namespace DragonChess
             if (waitForALift == true)
             {
                 GamePadState currentState = GamePad.GetState(pindex);
-                if (currentState.Buttons.A == ButtonState.Pressed)
+                if (Keyboard.GetState().IsKeyDown(Keys.Enter) || currentState.Buttons.A == ButtonState.Pressed)
                 {
                     return;
                 }
