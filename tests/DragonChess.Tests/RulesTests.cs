@@ -204,17 +204,18 @@ namespace DragonChess.Tests
         public void AIBoardCheckFilterAgreesWithBoards()
         {
             // Black plays the move on an AIBoard, which then filters White's moves itself.
-            void Agree(Board board, Move black)
+            AIBoard Agree(Board board, Move black)
             {
                 AIBoard ai = new AIBoard(board, 1);
                 ai.performMove(black, false);
                 Assert.Equal(Moves(board.getAllMovesForPlayer(0, ai.piecePos, true, false)), Moves(ai.getAllPlayerMoves(0)));
+                return ai;
             }
 
-            // pins the white rook
-            Agree(Setup(8, 8, (3, 7, P.WhiteKing), (3, 5, P.WhiteRook), (6, 6, P.WhiteKnight), (1, 5, P.WhiteBishop),
+            AIBoard pinned = Agree(Setup(8, 8, (3, 7, P.WhiteKing), (3, 5, P.WhiteRook), (6, 6, P.WhiteKnight), (1, 5, P.WhiteBishop),
                               (0, 0, P.BlackRook), (5, 4, P.BlackKnight), (7, 0, P.BlackKing), (1, 3, P.BlackQueen)),
-                  new Move(new Vector2(0, 0), new Vector2(3, 0)));
+                  new Move(new Vector2(0, 0), new Vector2(3, 0))); // pins the white rook
+            Assert.True(pinned.getAllPlayerMoves(0).All(m => m.from != new Vector2(3, 5) || m.to.X == 3));
             // checks down the file, which the king may not step along
             Agree(Setup(8, 8, (3, 6, P.WhiteKing), (0, 0, P.BlackRook), (7, 0, P.BlackKing)), new Move(new Vector2(0, 0), new Vector2(3, 0)));
             // the second knight checks, so taking the first knight does not answer it
@@ -246,6 +247,11 @@ namespace DragonChess.Tests
             board.getTiles()[3, 7].piece = -1;
             board.getTiles()[3, 9].piece = (int)P.WhiteDragon;
             Assert.Equal(near - 6500, Score(0)); // two rows from home, then on the home row
+            board.getTiles()[12, 2].piece = (int)P.BlackDragon;
+            near = Score(1);
+            board.getTiles()[12, 2].piece = -1;
+            board.getTiles()[12, 0].piece = (int)P.BlackDragon;
+            Assert.Equal(near - 6500, Score(1));
         }
 
         [Fact]
